@@ -1,0 +1,3 @@
+namespace Ixtetor.Vcp.Batching.GlobalFeatures;
+
+public class EntityBatchFeature;

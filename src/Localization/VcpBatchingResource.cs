@@ -1,0 +1,3 @@
+namespace Ixtetor.Vcp.Batching.Localization;
+
+public class VcpBatchingResource;
