@@ -1,10 +1,8 @@
 // Stand-in for the Ixtetor.Vcp framework: only the members that this project calls.
 using System.Reflection;
-using Ixtetor.Vcp.Content;
 using Ixtetor.Vcp.Modularity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
-using Microsoft.AspNetCore.Mvc.ModelBinding;
 
 namespace Ixtetor.Vcp { public class RemoteServiceAttribute : Attribute { public string Name { get; set; } } }
 
@@ -20,12 +18,9 @@ public record PagedResultDto<T>(long TotalCount, IReadOnlyList<T> Items) : ListR
 
 namespace Ixtetor.Vcp.Content
 {
-public interface IRemoteStreamContent { Stream GetStream(); }
+public interface IRemoteStreamContent;
 
-public class RemoteStreamContent(Stream stream, string contentType = "application/octet-stream") : FileStreamResult(stream, contentType), IRemoteStreamContent
-{
-    public Stream GetStream() => FileStream;
-}
+public class RemoteStreamContent(Stream stream, string contentType = "application/octet-stream") : FileStreamResult(stream, contentType), IRemoteStreamContent;
 }
 
 namespace Localization.Resources.VcpUi { public class VcpUiResource; }
@@ -74,18 +69,7 @@ public class ConventionalControllerOptions { public List<Type> FormBodyBindingIg
 public class VcpAspNetCoreMvcModule : VcpModule
 {
     public override void ConfigureServices(ServiceConfigurationContext context) =>
-        ExecutePreConfigured(context.Services.AddControllers(options => options.ModelBinderProviders.Insert(0, new RemoteStreamContentBinder())));
-}
-
-public class RemoteStreamContentBinder : IModelBinderProvider, IModelBinder
-{
-    public IModelBinder GetBinder(ModelBinderProviderContext context) => context.Metadata.ModelType == typeof(IRemoteStreamContent) ? this : null;
-
-    public async Task BindModelAsync(ModelBindingContext context)
-    {
-        if (context.HttpContext.Request.Form.Files.GetFile(context.FieldName) is { } file)
-            context.Result = ModelBindingResult.Success(new RemoteStreamContent(file.OpenReadStream()));
-    }
+        ExecutePreConfigured(context.Services.AddControllers());
 }
 }
 

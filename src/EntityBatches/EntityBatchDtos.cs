@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Ixtetor.Vcp.Content;
 
 namespace Ixtetor.Vcp.Batching.EntityBatches;
 
@@ -18,7 +17,7 @@ public record EntityBatchChangeRecordDto;
 public class GetEntityBatchesInput { public string EntityName { get; set; } public int SkipCount { get; set; } public int MaxResultCount { get; set; } = 10; }
 public class EntityBatchCreateInput { public string Name { get; set; } }
 public class EntityBatchUpdateDto { public string Name { get; set; } }
-public class EntityBatchCreateDto { public IRemoteStreamContent File { get; set; } }
+public class EntityBatchCreateDto { public IFormFile File { get; set; } }
 public class EntityBatchCreateInputWithStream : EntityBatchCreateDto;
 public class EntityBatchParseFileInput : EntityBatchCreateDto;
 public class EntityBatchUpdateInput;

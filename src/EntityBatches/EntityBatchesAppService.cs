@@ -39,7 +39,7 @@ public class EntityBatchesAppService(IConfiguration configuration) : IEntityBatc
     };
 
     static List<Dictionary<string, string>> ReadRows(EntityBatchCreateDto input) =>
-        MiniExcelLibs.MiniExcel.Query((input.File ?? throw new ArgumentException("No file")).GetStream(), true)
+        MiniExcelLibs.MiniExcel.Query((input.File ?? throw new ArgumentException("No file")).OpenReadStream(), true)
             .Cast<IDictionary<string, object>>().Select(row => row.ToDictionary(cell => cell.Key, cell => $"{cell.Value}")).ToList();
 
     public async Task<ListResultDto<LookupDto<string>>> GetEntityLookupAsync(LookupRequestDto input) =>
