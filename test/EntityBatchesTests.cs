@@ -27,6 +27,9 @@ public class EntityBatchesTests
         Assert.Contains("\"Submit\",\"Cancel\"]", await Call("GET", id + "/granted-actions"));
         foreach (var step in new[] { "submit", "accept", "approve", "start" }) await Call("PUT", $"{id}/{step}");
         Assert.StartsWith("400", await Call("PUT", id + "/cancel"));
+        var other = (await Call("POST", "Customer"))[11..47];
+        foreach (var step in new[] { "submit", "reject?Reason=prices+missing", "clear-data" }) await Call("PUT", $"{other}/{step}");
+        Assert.Matches("Submitted.*Reject\",\"state\":\"Rejected\",\"reason\":\"prices missing\",\"time\":\"[^\"]+Z\"}]}$", await Call("GET", other + "/change-records"));
         Assert.Contains("Started", await Call("GET", id + "/state"));
         Assert.Contains("Started [style=filled]", await Call("GET", id + "/graph"));
         Assert.EndsWith("[{\"id\":\"Customer\",\"displayName\":\"Customer\"}]}", await Call("GET", "entity-lookup?Filter=cust"));

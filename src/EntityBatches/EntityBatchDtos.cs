@@ -12,7 +12,7 @@ public class ImportEntityBatchRowsFromFileOutput : EntityBatchRowStatsDto;
 public record ParseEntityBatchRowsFromFileOutput(List<Dictionary<string, string>> Rows);
 public record CreateEntityBatchOutput(Guid Id);
 public record DownloadTokenResultDto;
-public record EntityBatchChangeRecordDto;
+public record EntityBatchChangeRecordDto(string Action, EntityBatchState State, string Reason, DateTime Time);
 
 public class GetEntityBatchesInput { public string EntityName { get; set; } public int SkipCount { get; set; } public int MaxResultCount { get; set; } = 10; }
 public class EntityBatchCreateInput { public string Name { get; set; } }
@@ -21,7 +21,7 @@ public class EntityBatchCreateDto { public IFormFile File { get; set; } }
 public class EntityBatchCreateInputWithStream : EntityBatchCreateDto;
 public class EntityBatchParseFileInput : EntityBatchCreateDto;
 public class EntityBatchUpdateInput;
-public class EntityBatchUpdateInputWithReason : EntityBatchUpdateInput;
+public class EntityBatchUpdateInputWithReason : EntityBatchUpdateInput { public string Reason { get; set; } }
 public class GenerateDownloadTokenInput;
 public class GetEntityBatchRowsAsExcelInput;
 public class GetImportEntityBatchRowsSampleFileInput;

@@ -16,7 +16,7 @@ public class EntityBatchesAppService(IConfiguration configuration) : IEntityBatc
         ("Cancel", Draft, Cancelled), ("Cancel", Submitted, Cancelled), ("Cancel", Accepted, Cancelled), ("Cancel", Approved, Cancelled)
     ];
 
-    class Batch : EntityBatchDto { public readonly List<Dictionary<string, string>> Rows = []; }
+    class Batch : EntityBatchDto { public readonly List<Dictionary<string, string>> Rows = []; public readonly List<EntityBatchChangeRecordDto> ChangeRecords = []; }
 
     readonly ConcurrentQueue<Batch> batches = new();
 
@@ -24,11 +24,12 @@ public class EntityBatchesAppService(IConfiguration configuration) : IEntityBatc
 
     Batch Find(Guid id) => batches.FirstOrDefault(batch => batch.Id == id) ?? throw new KeyNotFoundException($"{id}");
 
-    Batch Step(Guid id, string action)
+    Batch Step(Guid id, string action, string reason = null)
     {
         var batch = Find(id);
         var step = Steps.FirstOrDefault(step => step.Action == action && step.From == batch.State);
         batch.State = step.Action != null ? step.To : throw new InvalidOperationException($"{action} is not allowed in {batch.State}");
+        batch.ChangeRecords.Add(new(action, batch.State, reason, DateTime.UtcNow));
         return batch;
     }
 
@@ -102,9 +103,9 @@ public class EntityBatchesAppService(IConfiguration configuration) : IEntityBatc
 
     public async Task StartAsync(Guid id, EntityBatchUpdateInput input) => Step(id, "Start");
 
-    public async Task CancelAsync(Guid id, EntityBatchUpdateInputWithReason input) => Step(id, "Cancel");
+    public async Task CancelAsync(Guid id, EntityBatchUpdateInputWithReason input) => Step(id, "Cancel", input.Reason);
 
-    public async Task RejectAsync(Guid id, EntityBatchUpdateInputWithReason input) => Step(id, "Reject");
+    public async Task RejectAsync(Guid id, EntityBatchUpdateInputWithReason input) => Step(id, "Reject", input.Reason);
 
     public Task<DownloadTokenResultDto> GenerateDownloadTokenAsync(Guid id, GenerateDownloadTokenInput input) => throw new NotImplementedException();
 
@@ -116,5 +117,5 @@ public class EntityBatchesAppService(IConfiguration configuration) : IEntityBatc
 
     public Task<IRemoteStreamContent> GetRowsAsExcelFileAsync(Guid id, GetEntityBatchRowsFileInput input) => throw new NotImplementedException();
 
-    public Task<ListResultDto<EntityBatchChangeRecordDto>> GetChangeRecordsAsync(Guid id) => throw new NotImplementedException();
+    public async Task<ListResultDto<EntityBatchChangeRecordDto>> GetChangeRecordsAsync(Guid id) => new(Find(id).ChangeRecords);
 }
